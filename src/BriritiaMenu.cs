@@ -20,7 +20,7 @@ internal static class BriritiaMenu
                 throw new FileNotFoundException("Het menu-opstartbestand ontbreekt. Gebruik Herstellen bij de MSI-installatie.", script);
 
             ProcessStartInfo info = new ProcessStartInfo();
-            info.FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"System32\WindowsPowerShell\v1.0\powershell.exe");
+            info.FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "System32", "WindowsPowerShell", "v1.0", "powershell.exe");
             // The script path is quoted so a base directory containing spaces still reaches -File
             // as one argument.
             info.Arguments = "-NoProfile -ExecutionPolicy Bypass -STA -WindowStyle Hidden -File \"" + script + "\"" + (autoIas ? " -InitialAction IAS" : "");
