@@ -16,8 +16,9 @@ run() {
   [ "$want" = 1 ] && timeout 30 xdotool search --sync --onlyvisible --name . windowfocus --sync %1 key Return
   wait $pid
   code=$?
-  [ $code = "$want" ] || echo "exit code $code, not $want: $(cat "$tmp/out")"
-  [ $code = "$want" ]
+  [ $code = "$want" ] && return
+  echo "exit code $code, not $want: $(cat "$tmp/out")"
+  return 1
 }
 logged() { grep -q "$1" "$(ls "$XDG_DATA_HOME"/*/Logs/Menu-Start_*.log | tail -1)"; }
 check() {
@@ -27,9 +28,8 @@ check() {
 
 mkdir "$tmp/a b" "$tmp/alone" && cp "$bin/BriritiaMenu.exe" "$bin/Briritia-Keuzemenu.ps1" "$tmp/a b"
 cp "$bin/BriritiaMenu.exe" "$tmp/alone"
-mkdir -p "$tmp/fail/System32/WindowsPowerShell/v1.0"
-printf '#!/bin/sh\nexit 3\n' >"$tmp/fail/System32/WindowsPowerShell/v1.0/powershell.exe"
-chmod +x "$tmp/fail/System32/WindowsPowerShell/v1.0/powershell.exe"
+failing=$tmp/fail/System32/WindowsPowerShell/v1.0/powershell.exe
+mkdir -p "${failing%/*}" && printf '#!/bin/sh\nexit 3\n' >"$failing" && chmod +x "$failing"
 
 check "menu" eval 'run 0 stubs "$tmp/a b/BriritiaMenu.exe" && grep -q "script $tmp/a b/Briritia-Keuzemenu.ps1, action none" "$tmp/out"'
 check "menu at IAS" eval 'run 0 stubs "$tmp/a b/BriritiaMenu.exe" --ias && grep -q "action IAS" "$tmp/out"'
